@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using BrackenRandomizer;
+using Example;
 using UnityEngine;
 using Xunit;
 
@@ -13,6 +14,7 @@ namespace BrackenRandomizer.Tests
     public class PluginTests : IDisposable
     {
         private const string ConfigPath = "BepInEx/config/BrackenRandomizer.cfg";
+        private static readonly string[] Toggles = { "shouldDefaultBrackenSpawn?", "shouldJoshHutchersonSpawn?", "shouldDekuSpawn?", "shouldGokuSpawn?", "shouldMondayLeftMeBrokenSpawn?", "shouldBadToTheBoneSpawn?", "shouldMetalPipeSpawn?" };
         private readonly string folder = Directory.CreateTempSubdirectory().FullName;
         private readonly string start = Directory.GetCurrentDirectory();
         private Plugin plugin;
@@ -87,6 +89,17 @@ namespace BrackenRandomizer.Tests
 
             Assert.Null(Plugin.LoadedBundle);
             Assert.Contains("Failed to load BrackenRandomizer AssetBundle!", output.ToString());
+        }
+
+        [Theory]
+        [InlineData("shouldDekuSpawn?", "anger voice: deku_chase_alt, neck snap SFX: deku_necksnap, neck snap audio: deku_necksnap, animation event: deku_growl, LOD1 renderer: removed, model: Deku(Clone) at (0.00, 1.50, 0.00)")]
+        [InlineData("shouldGokuSpawn?", "anger voice: ultra, neck snap SFX: mods, neck snap audio: mods, animation event: stock_animation_event, LOD1 renderer: removed, model: Gok(Clone) at (0.00, 1.50, 0.00)")]
+        [InlineData("shouldDefaultBrackenSpawn?", "anger voice: stock_anger, neck snap SFX: stock_necksnap, neck snap audio: stock_necksnap, animation event: stock_animation_event, LOD1 renderer: kept, model: stock")]
+        public void SpawnedBrackenTakesTheOnlyEnabledLook(string toggle, string expected)
+        {
+            Load("[Variations.Toggles]\n" + string.Concat(Toggles.Select(key => $"{key} = {key == toggle}\n")));
+
+            Assert.Equal(expected, Host.Describe(Host.Spawn()));
         }
     }
 }
