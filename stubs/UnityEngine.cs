@@ -34,8 +34,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
 
-        public Transform transform => gameObject.transform;
-
         public T GetComponent<T>() where T : Component
         {
             return gameObject.GetComponent<T>();
