@@ -69,8 +69,15 @@ namespace BrackenRandomizer.Tests
             Assert.Contains("shouldGokuSpawn? = True", File.ReadAllLines(ConfigPath));
         }
 
+        private const string Stock = "anger voice: stock_anger, neck snap SFX: stock_necksnap, neck snap audio: stock_necksnap, animation event: stock_animation_event, LOD1 renderer: kept, model: stock";
+
+        private static string Only(string toggle)
+        {
+            return "[Variations.Toggles]\n" + string.Concat(Toggles.Select(key => $"{key} = {key == toggle}\n"));
+        }
+
         [Fact]
-        public void MissingBundleIsLoggedAsAnError()
+        public void MissingBundleIsLoggedAsAnErrorAndLeavesASpawnedBrackenAsItIs()
         {
             string bundle = Path.Combine(Path.GetDirectoryName(typeof(Plugin).Assembly.Location), "brackenrandomizer");
             TextWriter console = Console.Out;
@@ -79,7 +86,7 @@ namespace BrackenRandomizer.Tests
             try
             {
                 Console.SetOut(output);
-                Load();
+                Load(Only("shouldDekuSpawn?"));
             }
             finally
             {
@@ -89,15 +96,16 @@ namespace BrackenRandomizer.Tests
 
             Assert.Null(Plugin.LoadedBundle);
             Assert.Contains("Failed to load BrackenRandomizer AssetBundle!", output.ToString());
+            Assert.Equal(Stock, Host.Describe(Host.Spawn()));
         }
 
         [Theory]
         [InlineData("shouldDekuSpawn?", "anger voice: deku_chase_alt, neck snap SFX: deku_necksnap, neck snap audio: deku_necksnap, animation event: deku_growl, LOD1 renderer: removed, model: Deku(Clone) at (0.00, 1.50, 0.00)")]
         [InlineData("shouldGokuSpawn?", "anger voice: ultra, neck snap SFX: mods, neck snap audio: mods, animation event: stock_animation_event, LOD1 renderer: removed, model: Gok(Clone) at (0.00, 1.50, 0.00)")]
-        [InlineData("shouldDefaultBrackenSpawn?", "anger voice: stock_anger, neck snap SFX: stock_necksnap, neck snap audio: stock_necksnap, animation event: stock_animation_event, LOD1 renderer: kept, model: stock")]
+        [InlineData("shouldDefaultBrackenSpawn?", Stock)]
         public void SpawnedBrackenTakesTheOnlyEnabledLook(string toggle, string expected)
         {
-            Load("[Variations.Toggles]\n" + string.Concat(Toggles.Select(key => $"{key} = {key == toggle}\n")));
+            Load(Only(toggle));
 
             Assert.Equal(expected, Host.Describe(Host.Spawn()));
         }

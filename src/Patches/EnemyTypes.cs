@@ -9,6 +9,9 @@ namespace BrackenRandomizer.Patches
     [HarmonyPatch]
     class EnemyTypes
     {
+        // One log source for every spawn, registered on the first one.
+        private static readonly ManualLogSource BrackenLogger = new ManualLogSource("BrackenRandomizer");
+
         /// <summary>
         /// Runs after every FlowermanAI.Start and rolls a look independently for each spawned
         /// instance.
@@ -17,12 +20,12 @@ namespace BrackenRandomizer.Patches
         [HarmonyPostfix]
         public static void SummonRBracken(FlowermanAI __instance)
         {
-            // A new log source is created and registered on every spawn, so the source list grows
-            // with each one.
-            ManualLogSource BrackenLogger = new ManualLogSource("BrackenRandomizer");
-            BepInEx.Logging.Logger.Sources.Add(BrackenLogger);
+            if (!BepInEx.Logging.Logger.Sources.Contains(BrackenLogger))
+            {
+                BepInEx.Logging.Logger.Sources.Add(BrackenLogger);
+            }
             
-            // The literal "null" marks "no clip"; only other is checked against it before use.
+            // The literal "null" marks "no clip"; only other and prefab are checked against it before use.
             string whistle_full_clip = "null";
             string whistle_clip = "null";
             string other = "null";
@@ -94,8 +97,12 @@ namespace BrackenRandomizer.Patches
                 variation_rarity = configValues.pipeRarity;
             }
 
-            // Reached when any look other than the default is picked, and also when no branch
-            // matched, in which case the paths are still "null".
+            // Reached when any look other than the default is picked. When no branch matched, or
+            // the bundle failed to load, the monster is left as it is.
+            if (prefab == "null" || Plugin.LoadedBundle == null)
+            {
+                return;
+            }
             PlayAudioAnimationEvent component = __instance.gameObject.transform.Find("FlowermanModel").Find("AnimContainer").GetComponent<PlayAudioAnimationEvent>();
             // Only the LOD1 renderer is removed, which hides the stock mesh before the replacement
             // model is attached.
