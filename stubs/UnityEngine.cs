@@ -154,7 +154,7 @@ namespace UnityEngine
             {
                 return null;
             }
-            return new AssetBundle { name = Path.GetFileName(path), assetNames = new HashSet<string>(File.ReadAllLines(path), StringComparer.OrdinalIgnoreCase) };
+            return new AssetBundle { assetNames = new HashSet<string>(File.ReadAllLines(path), StringComparer.OrdinalIgnoreCase) };
         }
 
         public T LoadAsset<T>(string name) where T : Object, new()

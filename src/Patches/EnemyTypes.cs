@@ -25,7 +25,8 @@ namespace BrackenRandomizer.Patches
                 BepInEx.Logging.Logger.Sources.Add(BrackenLogger);
             }
             
-            // The literal "null" marks "no clip"; only other and prefab are checked against it before use.
+            // The literal "null" marks "no clip"; only other and prefab are checked against it
+            // before use.
             string whistle_full_clip = "null";
             string whistle_clip = "null";
             string other = "null";
