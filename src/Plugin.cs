@@ -99,14 +99,13 @@ namespace BrackenRandomizer
 
             // Every weight is reset to 0 first so that a disabled look contributes nothing to the
             // running totals below.
-            var disabledRarity = 0;
-            configValues.pipeRarity = disabledRarity;
-            configValues.bttbRarity = disabledRarity;
-            configValues.mondayRarity = disabledRarity;
-            configValues.gokuRarity = disabledRarity;
-            configValues.dekuRarity = disabledRarity;
-            configValues.hutchersonRarity = disabledRarity;
-            configValues.defaultRarity = disabledRarity;
+            configValues.pipeRarity = 0;
+            configValues.bttbRarity = 0;
+            configValues.mondayRarity = 0;
+            configValues.gokuRarity = 0;
+            configValues.dekuRarity = 0;
+            configValues.hutchersonRarity = 0;
+            configValues.defaultRarity = 0;
             if (shouldDefaultBrackenSpawn.Value)
             {
                 configValues.defaultRarity = defaultBrackenRarity.Value;
@@ -154,8 +153,8 @@ namespace BrackenRandomizer
 
             // The bundle file is named brackenrandomizer and is expected in the same folder as the
             // plugin DLL.
-            string assetDir = Path.Combine(Path.GetDirectoryName(Info.Location), "brackenrandomizer");    
-            AssetBundle bundle = AssetBundle.LoadFromFile(assetDir);
+            string bundlePath = Path.Combine(Path.GetDirectoryName(Info.Location), "brackenrandomizer");
+            AssetBundle bundle = AssetBundle.LoadFromFile(bundlePath);
             if (bundle == null)
             {
                 Logger.LogError("Failed to load BrackenRandomizer AssetBundle! (Bundle should be located in the same folder as mod!)");
@@ -164,7 +163,7 @@ namespace BrackenRandomizer
             Logger.LogInfo("Successfully loaded BrackenRandomizer AssetBundle!");
             LoadedBundle = bundle;
             
-            Logger.LogInfo($"BrackenRandomizer loaded.");
+            Logger.LogInfo("BrackenRandomizer loaded.");
             // Logs raw config values next to their toggles, so a weight that is set but disabled
             // can still be seen.
             Logger.LogInfo($"Config Info: {defaultBrackenRarity.Value}% {shouldDefaultBrackenSpawn.Value}, {joshHutchersonRarity.Value}% {shouldJoshHutchersonSpawn.Value}, {dekuRarity.Value}% {shouldDekuSpawn.Value}, {gokuRarity.Value}% {shouldGokuSpawn.Value}, {mondayRarity.Value}% {shouldMondaySpawn.Value}, {badToTheBoneRarity.Value}% {shouldBadToTheBoneSpawn.Value}, {metalPipeRarity.Value}% {shouldMetalPipeSpawn.Value}");
