@@ -1,7 +1,5 @@
-using BrackenRandomizer;
 using BepInEx.Logging;
 using HarmonyLib;
-using System;
 using UnityEngine;
 
 namespace BrackenRandomizer.Patches
@@ -104,7 +102,7 @@ namespace BrackenRandomizer.Patches
             {
                 return;
             }
-            PlayAudioAnimationEvent component = __instance.gameObject.transform.Find("FlowermanModel").Find("AnimContainer").GetComponent<PlayAudioAnimationEvent>();
+            PlayAudioAnimationEvent animationEvent = __instance.gameObject.transform.Find("FlowermanModel").Find("AnimContainer").GetComponent<PlayAudioAnimationEvent>();
             // Only the LOD1 renderer is removed, which hides the stock mesh before the replacement
             // model is attached.
             UnityEngine.Object.Destroy(__instance.gameObject.transform.Find("FlowermanModel").Find("LOD1").gameObject.GetComponent<SkinnedMeshRenderer>());
@@ -115,13 +113,13 @@ namespace BrackenRandomizer.Patches
             // keep the game's own.
             if (other != "null")
             {
-                component.audioClip = Plugin.LoadedBundle.LoadAsset<AudioClip>(other);
+                animationEvent.audioClip = Plugin.LoadedBundle.LoadAsset<AudioClip>(other);
             }
 
             // The prefab is parented to the monster so it follows it; the 1.5 local Y offset
             // raises the model above the root.
-            GameObject gameObject = UnityEngine.Object.Instantiate(Plugin.LoadedBundle.LoadAsset<GameObject>(prefab), __instance.gameObject.transform);
-            gameObject.transform.localPosition = new Vector3(0f, 1.5f, 0f);
+            GameObject model = UnityEngine.Object.Instantiate(Plugin.LoadedBundle.LoadAsset<GameObject>(prefab), __instance.gameObject.transform);
+            model.transform.localPosition = new Vector3(0f, 1.5f, 0f);
             BrackenLogger.LogInfo($"Summoned {variation_name} at {variation_rarity} chance");
         }
     }
